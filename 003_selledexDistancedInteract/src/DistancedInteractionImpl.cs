@@ -109,6 +109,7 @@ public static class InteractTimedPrefix
     }
 }
 
+[HarmonyLib.HarmonyPatch]
 public static class WatchStack
 {
     /// <summary>
@@ -172,6 +173,10 @@ public class EntryPoint : BasePlugin
         // Prefix and postfix wrap the same call, so a state changed during the update is restored
         // by its end.
         harmony.Patch(original2, new HarmonyLib.HarmonyMethod(prefix2), new HarmonyLib.HarmonyMethod(postfix2));
+
+        var original3 = typeof(PlayerInteraction).GetMethod("UnSelectCurrentBestInteraction");
+        var prefix3 = typeof(InteractTimedPrefix).GetMethod("Prefix_UnSelectCurrentBsetInteraction");
+        harmony.Patch(original3, new HarmonyLib.HarmonyMethod(prefix3));
 
         // For Testing to find logic flow
         harmony.PatchAll();

@@ -347,27 +347,27 @@ namespace selledex.ComplicatedPassword
         };
 
         /// <summary>
-        /// Guards the one-time replacement; it is never reset, so the word list stays swapped for
-        /// the rest of the process.
+        /// Code lists by main level layout id, filled from PasswordConfig.json.
+        /// </summary>
+        public static Dictionary<uint, string[]> LevelArr = new Dictionary<uint, string[]>();
+
+        /// <summary>
+        /// Set by the first replacement and never reset; the pool is replaced on every Generate, so
+        /// each level gets its own list.
         /// </summary>
         private static bool _isReplaced = false;
 
 
         /// <summary>
-        /// Runs before SerialGenerator.Generate and replaces its code-word pool once; later calls
-        /// return at once and leave the pool untouched.
+        /// Runs before SerialGenerator.Generate and replaces its code-word pool with the list of the
+        /// level being generated, or with the 32-letter set when that level has none.
         /// </summary>
         public static void Prefix_Generate()
         {
-            if (_isReplaced)
-            {
-                return;
-            }
-
             _isReplaced = true;
             // The pool is rebuilt from a copy of the list as an array, so edits to the list after
             // this point do not reach the generator.
-            SerialGenerator.m_codeWords = new(_predefinedSet.ToArray());
+            SerialGenerator.m_codeWords = new(LevelArr.TryGetValue(RundownManager.ActiveExpedition.LevelLayoutData, out var keys) ? keys : _predefinedSet.ToArray());
         }
 
         #region Input

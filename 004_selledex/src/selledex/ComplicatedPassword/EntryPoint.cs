@@ -23,6 +23,7 @@ namespace selledex.ComplicatedPassword
         public override void Load()
         {
             Logger.LogInstance = this.Log;
+            Configs.PasswordConfig = new PasswordConfig();
             var harmony = new Harmony(GUID);
 
             // The input takeover is installed only when the companion plugin is absent.

@@ -32,6 +32,7 @@ namespace Warp.Eltavan.Tweaker.DataTransfer
                 // With no file, a single default entry is written so the format can be edited;
                 // that entry is disabled, so nothing is registered.
                 Config = new T[] { new T() };
+                Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 File.WriteAllText(filePath, JsonSerializer.Serialize(Config));
             }
             Logger.Log("Loaded " + this.GetFileName);
