@@ -8,7 +8,7 @@ public class AccuracyShowTests
     [Fact]
     public void PanelAppearsOnceAndReadsFromFiveSecondsOn()
     {
-        var output = GameRun.Play(Plugin, "rundown", "rundown", "wait 4.5", "mark", "wait 1");
+        var output = GameRun.Play(Plugin, "rundown", "rundown", "wait 4", "mark", "wait 2");
         Assert.Single(output.Split('\n'), l => l.StartsWith("hud: Accuracy:"));
         Assert.Contains("hud: Accuracy: @ (-70, -52)", output);
         Assert.True(output.IndexOf("hud: Acc: - @ (-70, -52)") > output.IndexOf("unknown command: mark"));

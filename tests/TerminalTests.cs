@@ -32,14 +32,14 @@ public class TerminalTests
     public void KeysEditTheTerminalLine(params string[] plugins)
     {
         var output = GameRun.Play(plugins, "level 84 7", "terminal 0", "type enter_code abc", "key backspace", "key left", "type x",
-            "key delete", "key enter", "type re", "key tab", "type " + new string('1', 39) + "x", "type a~b", "key up", "key down");
+            "key delete", "key delete", "key enter", "type re", "key tab", "type " + new string('1', 39) + "x", "type a~b", "key up", "key down");
         var lines = output.Split('\n').Where(l => l.StartsWith("terminal")).ToArray();
         Assert.Equal(new[]
         {
             "terminal> ", "terminal> ENTER_CODE ABC", "terminal> ENTER_CODE AB", "terminal> ENTER_CODE AXB", "terminal> ENTER_CODE AX",
-            "terminal: > ENTER_CODE AX", "terminal: ENTER_CODE refused", "terminal> ", "terminal> RE", "terminal> REACTOR_VERIFY ",
+            "terminal> ENTER_CODE A", "terminal: > ENTER_CODE A", "terminal: ENTER_CODE refused", "terminal> ", "terminal> RE", "terminal> REACTOR_VERIFY ",
             "terminal> REACTOR_VERIFY " + new string('1', 39) + "X", "terminal> REACTOR_VERIFY " + new string('1', 39) + "XA",
-            "terminal> ENTER_CODE AX", "terminal> ",
+            "terminal> ENTER_CODE A", "terminal> ",
         }, lines);
     }
 
