@@ -56,7 +56,6 @@ namespace BepInEx
     {
         public BepInPlugin Metadata { get; internal set; }
         public object Instance { get; internal set; }
-        public string Location { get; internal set; }
     }
 
     /// <summary>The game folder is the current directory; BepInEx's folders are under it.</summary>
@@ -95,7 +94,7 @@ namespace BepInEx.IL2CPP
         public void Execute()
         {
             var log = new ManualLogSource("BepInEx");
-            var found = new SortedDictionary<string, (Type type, BepInPlugin meta, string file)>();
+            var found = new SortedDictionary<string, (Type type, BepInPlugin meta)>();
             if (Directory.Exists(Paths.PluginPath))
             {
                 foreach (var file in Directory.GetFiles(Paths.PluginPath, "*.dll").OrderBy(f => f))
@@ -104,7 +103,7 @@ namespace BepInEx.IL2CPP
                     {
                         var meta = type.GetCustomAttribute<BepInPlugin>();
                         if (meta != null && typeof(BasePlugin).IsAssignableFrom(type) && !type.IsAbstract)
-                            found[meta.GUID] = (type, meta, file);
+                            found[meta.GUID] = (type, meta);
                     }
                 }
             }
@@ -114,7 +113,7 @@ namespace BepInEx.IL2CPP
             {
                 if (Plugins.ContainsKey(guid) || !visiting.Add(guid))
                     return;
-                var (type, meta, file) = found[guid];
+                var (type, meta) = found[guid];
                 foreach (var dependency in type.GetCustomAttributes<BepInDependency>())
                 {
                     if (found.ContainsKey(dependency.DependencyGUID))
@@ -126,7 +125,7 @@ namespace BepInEx.IL2CPP
                     }
                 }
                 log.Log(LogLevel.Info, $"Loading [{meta.Name} {meta.Version}]");
-                var info = new PluginInfo { Metadata = meta, Location = file };
+                var info = new PluginInfo { Metadata = meta };
                 Plugins[guid] = info;
                 try
                 {

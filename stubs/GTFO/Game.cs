@@ -169,9 +169,10 @@ namespace CellMenu
 {
     public class CM_PageRundown_New : MonoBehaviour
     {
-        internal bool m_rundownIsPlaced;
-
-        public void PlaceRundown() => m_rundownIsPlaced = true;
+        /// <summary>Places the rundown screen; the plug-ins hook this moment, and nothing in it is read.</summary>
+        public void PlaceRundown()
+        {
+        }
     }
 }
 
