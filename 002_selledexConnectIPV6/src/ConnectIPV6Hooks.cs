@@ -201,7 +201,7 @@ namespace selledex.ConnectIPV6
         public static void TerminalUplinkConnect_Prefix(LevelGeneration.LG_ComputerTerminalCommandInterpreter __instance, ref string param1, string param2)
         {
             string hashedPassword = HashString(__instance.m_terminal.UplinkPuzzle.TerminalUplinkIP, "");
-            // Lowercased before comparing, so param1 must arrive in lowercase to match.
+            // Lowercased before comparing, because parameters reach the interpreter in lower case.
             hashedPassword = hashedPassword.Substring(0, Math.Min(24, hashedPassword.Length)).ToLower();
             Logger.Log("Expected Password:" + hashedPassword);
             if (hashedPassword.ToLower() == param1)

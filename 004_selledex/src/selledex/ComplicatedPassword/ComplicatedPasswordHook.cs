@@ -585,14 +585,15 @@ namespace selledex.ComplicatedPassword
             if (setPassword == null)
                 return;
 
-            // The expected code is uppercased before hashing and the sender's 24-digit form is
-            // rebuilt, then lowercased, because BitConverter produces uppercase hex.
+            // The expected code is uppercased before hashing, as the terminal keeps typed letters,
+            // and the sender's 24-digit form is rebuilt, then lowercased, because parameters reach
+            // ReceiveCommand in lower case while BitConverter produces uppercase hex.
             var sendHash = HashString(setPassword.ToUpper());
             sendHash = sendHash.Substring(0, System.Math.Min(24, sendHash.Length)).ToLower();
             Logger.Log("Expected Password:" + sendHash);
 
-            // The comparison is case-sensitive, so a sender's uppercase hex digits match only when
-            // they are already lowercase.
+            // The comparison is case-sensitive; the sender's uppercase hex digits match because
+            // they arrive lowercased.
             if (sendHash.ToLower() == param1.Substring(1))
             {
                 param1 = setPassword;
