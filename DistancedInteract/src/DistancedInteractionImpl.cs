@@ -28,7 +28,7 @@ public static class InteractTimedPrefix
     public static bool SavedLadderInteraction = false;
     public static bool SavedWantToEnterLadder = false;
 
-    public static bool Prefix_UnSelectCurrentBsetInteraction(PlayerInteraction __instance)
+    public static bool Prefix_UnSelectCurrentBestInteraction(PlayerInteraction __instance)
     {
         if (__instance.m_bestSelectedInteract != null)
         {
@@ -117,7 +117,7 @@ public static class WatchStack
     /// </summary>
     [HarmonyLib.HarmonyPatch(typeof(Interact_Timed), "OnInteractorStateChanged")]
     [HarmonyLib.HarmonyPrefix]
-    public static void OnChanged()
+    public static void OnInteractorStateChanged()
     {
         Logger.Log(new System.Diagnostics.StackTrace().ToString());
     }
@@ -129,19 +129,19 @@ public static class WatchStack
     }
     [HarmonyLib.HarmonyPatch(typeof(Interact_Timed), "OnSelectedChange")]
     [HarmonyLib.HarmonyPrefix]
-    public static void SetActive2()
+    public static void OnSelectedChange()
     {
         Logger.Log(new System.Diagnostics.StackTrace().ToString());
     }
     [HarmonyLib.HarmonyPatch(typeof(Interact_Base), "PlayerSetSelected")]
     [HarmonyLib.HarmonyPrefix]
-    public static void SetActive3()
+    public static void PlayerSetSelected()
     {
         Logger.Log(new System.Diagnostics.StackTrace().ToString());
     }
     [HarmonyLib.HarmonyPatch(typeof(Interact_Timed), "PlayerCheckInput")]
     [HarmonyLib.HarmonyPrefix]
-    public static void SetActive4()
+    public static void PlayerCheckInput()
     {
         Logger.Log(new System.Diagnostics.StackTrace().ToString());
     }
@@ -175,7 +175,7 @@ public class EntryPoint : BasePlugin
         harmony.Patch(original2, new HarmonyLib.HarmonyMethod(prefix2), new HarmonyLib.HarmonyMethod(postfix2));
 
         var original3 = typeof(PlayerInteraction).GetMethod("UnSelectCurrentBestInteraction");
-        var prefix3 = typeof(InteractTimedPrefix).GetMethod("Prefix_UnSelectCurrentBsetInteraction");
+        var prefix3 = typeof(InteractTimedPrefix).GetMethod("Prefix_UnSelectCurrentBestInteraction");
         harmony.Patch(original3, new HarmonyLib.HarmonyMethod(prefix3));
 
         // For Testing to find logic flow
