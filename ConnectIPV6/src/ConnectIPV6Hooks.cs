@@ -70,48 +70,48 @@ namespace selledex.ConnectIPV6
                 }
                 else
                 {
-                    bool flag2 = InputMapper.GetButtonDown.Invoke(InputAction.MoveDelete, eFocusState.ComputerTerminal);
-                    bool flag3 = __instance.m_terminal.m_currentLine.Length > 0 && __instance.m_terminal.m_caretBlinkOffsetFromEnd < 0;
+                    bool isDeleteDown = InputMapper.GetButtonDown.Invoke(InputAction.MoveDelete, eFocusState.ComputerTerminal);
+                    bool caretInLine = __instance.m_terminal.m_currentLine.Length > 0 && __instance.m_terminal.m_caretBlinkOffsetFromEnd < 0;
                     // Index of the character just before... offset 0 points past the end. For
                     // example "abc" with offset -1 gives index 2.
-                    int num4 = __instance.m_terminal.m_currentLine.Length + __instance.m_terminal.m_caretBlinkOffsetFromEnd;
+                    int caretIndex = __instance.m_terminal.m_currentLine.Length + __instance.m_terminal.m_caretBlinkOffsetFromEnd;
                     int length = __instance.m_terminal.m_currentLine.Length;
-                    if (num4 >= 0 & flag2 && length > 0)
+                    if (caretIndex >= 0 && isDeleteDown && length > 0)
                     {
-                        if (num4 >= __instance.m_terminal.m_currentLine.Length)
+                        if (caretIndex >= __instance.m_terminal.m_currentLine.Length)
                         {
                             // At the end of the line, delete removes the last character instead.
-                            num4 = Mathf.Max(0, __instance.m_terminal.m_currentLine.Length - 1);
+                            caretIndex = Mathf.Max(0, __instance.m_terminal.m_currentLine.Length - 1);
                         }
-                        __instance.m_terminal.m_currentLine = __instance.m_terminal.m_currentLine.Remove(num4, 1);
+                        __instance.m_terminal.m_currentLine = __instance.m_terminal.m_currentLine.Remove(caretIndex, 1);
                         __instance.m_terminal.m_caretBlinkOffsetFromEnd = Mathf.Clamp(__instance.m_terminal.m_caretBlinkOffsetFromEnd + 1, -length, 0);
                     }
                     if (__instance.m_allowAutoComplete && Input.GetKeyDown(KeyCode.Tab))
                     {
-                        string text = "";
-                        if (!__instance.m_terminal.m_command.TryUpdateLineForAutoComplete(__instance.m_terminal.m_currentLine, ref text))
+                        string line = "";
+                        if (!__instance.m_terminal.m_command.TryUpdateLineForAutoComplete(__instance.m_terminal.m_currentLine, ref line))
                         {
                             // A failed auto-complete ends this frame's input handling.
                             return false;
                         }
-                        __instance.m_terminal.m_currentLine = text;
+                        __instance.m_terminal.m_currentLine = line;
                         __instance.m_terminal.m_sound.Post(AK.EVENTS.TERMINAL_AUTO_COMPLETE, true);
                     }
                     else
                     {
-                        string text2 = "";
+                        string inputString = "";
                         // Typed text is read only while the terminal has focus and is not paused
                         // waiting for a key.
                         if (!__instance.m_terminal.IsWaitingForAnyKeyInLinePause && FocusStateManager.CurrentState == eFocusState.ComputerTerminal)
                         {
-                            text2 = Input.inputString;
+                            inputString = Input.inputString;
                         }
                         // Every character typed this frame uses the caret index and length taken
                         // before the loop.
-                        foreach (char c in text2)
+                        foreach (char c in inputString)
                         {
-                            char c2 = '\b';
-                            char c3 = '\r';
+                            char back = '\b';
+                            char newLineChar = '\r';
                             for (int i = 0; i < __instance.m_forbiddenChars.Length; i++)
                             {
                                 if (c.Equals((char)__instance.m_forbiddenChars[i]))
@@ -121,16 +121,16 @@ namespace selledex.ConnectIPV6
                                     return false;
                                 }
                             }
-                            if (c.Equals(c2))
+                            if (c.Equals(back))
                             {
                                 if (length > 0)
                                 {
-                                    __instance.OnBack(flag3, num4, length);
+                                    __instance.OnBack(caretInLine, caretIndex, length);
                                 }
                             }
                             else
                             {
-                                if (c.Equals(c3))
+                                if (c.Equals(newLineChar))
                                 {
                                     __instance.OnReturn();
                                 }
@@ -139,7 +139,7 @@ namespace selledex.ConnectIPV6
                                     if (length < 99999)
                                     {
                                         __instance.m_terminal.m_sound.Post(AK.EVENTS.TERMINAL_INPUT_1ST_PERSON, true);
-                                        __instance.OnRegularInput(flag3, num4, c);
+                                        __instance.OnRegularInput(caretInLine, caretIndex, c);
                                     }
                                 }
                             }

@@ -407,22 +407,22 @@ namespace selledex.ComplicatedPassword
             }
             else
             {
-                // num is the caret index from the start: for "ABCD" with offset -1, num = 4 - 1 =
-                // 3, the character just before the caret being "D".
-                var isButtonDown = InputMapper.GetButtonDown.Invoke(InputAction.Terminal_Delete, eFocusState.FPS);
-                var flag = __instance.m_terminal.m_currentLine.Length > 0 && __instance.m_terminal.m_caretBlinkOffsetFromEnd < 0;
-                var num = __instance.m_terminal.m_currentLine.Length + __instance.m_terminal.m_caretBlinkOffsetFromEnd;
+                // caretIndex counts from the start: for "ABCD" with offset -1, caretIndex = 4 - 1 = 3,
+                // the character just before the caret being "D".
+                var isDeleteDown = InputMapper.GetButtonDown.Invoke(InputAction.Terminal_Delete, eFocusState.FPS);
+                var caretInLine = __instance.m_terminal.m_currentLine.Length > 0 && __instance.m_terminal.m_caretBlinkOffsetFromEnd < 0;
+                var caretIndex = __instance.m_terminal.m_currentLine.Length + __instance.m_terminal.m_caretBlinkOffsetFromEnd;
                 var length = __instance.m_terminal.m_currentLine.Length;
-                // A caret at the end gives num == length, which is out of range for Remove, so it
-                // is pulled back to the last character.
-                if (num >= 0 && isButtonDown && length > 0)
+                // A caret at the end gives caretIndex == length, which is out of range for Remove, so
+                // it is pulled back to the last character.
+                if (caretIndex >= 0 && isDeleteDown && length > 0)
                 {
-                    if (num >= __instance.m_terminal.m_currentLine.Length)
+                    if (caretIndex >= __instance.m_terminal.m_currentLine.Length)
                     {
-                        num = Mathf.Max(0, __instance.m_terminal.m_currentLine.Length - 1);
+                        caretIndex = Mathf.Max(0, __instance.m_terminal.m_currentLine.Length - 1);
                     }
 
-                    __instance.m_terminal.m_currentLine = __instance.m_terminal.m_currentLine.Remove(num, 1);
+                    __instance.m_terminal.m_currentLine = __instance.m_terminal.m_currentLine.Remove(caretIndex, 1);
                     // After the removal the caret moves one step toward the end; the clamp uses
                     // the old length, so the offset can briefly exceed the new line's range.
                     __instance.m_terminal.m_caretBlinkOffsetFromEnd = Mathf.Clamp(__instance.m_terminal.m_caretBlinkOffsetFromEnd + 1, -length, 0);
@@ -453,7 +453,7 @@ namespace selledex.ComplicatedPassword
 
                     foreach (char c in inputString)
                     {
-                        const char back = (char)8;
+                        const char back = '\b';
                         const char newLineChar = '\r';
                         for (var i = 0; i < __instance.m_forbiddenChars.Length; i++)
                         {
@@ -465,14 +465,14 @@ namespace selledex.ComplicatedPassword
                             }
                         }
 
-                        // Character 8 is backspace and carriage return submits the line; flag, num
-                        // and length are taken once before the loop, so every character in the
-                        // frame uses the same caret position.
+                        // Backspace removes and carriage return submits the line; caretInLine, caretIndex
+                        // and length are taken once before the loop, so every character in the frame
+                        // uses the same caret position.
                         if (c.Equals(back))
                         {
                             if (length > 0)
                             {
-                                __instance.OnBack(flag, num, length);
+                                __instance.OnBack(caretInLine, caretIndex, length);
                             }
                         }
                         else if (c.Equals(newLineChar))
@@ -482,7 +482,7 @@ namespace selledex.ComplicatedPassword
                         else if (length < 99999)
                         {
                             __instance.m_terminal.m_sound.Post(AK.EVENTS.TERMINAL_INPUT_1ST_PERSON);
-                            __instance.OnRegularInput(flag, num, c);
+                            __instance.OnRegularInput(caretInLine, caretIndex, c);
                         }
                     }
                 }
