@@ -30,26 +30,22 @@ namespace selledex.ComplicatedPassword
             if (!IL2CPPChainloader.Instance.Plugins.TryGetValue("com.selledex.ConnectIPV6", out _))
             {
                 var originalParseInput = typeof(LG_TERM_PlayerInteracting).GetMethod("ParseInput");
-                var postfix = typeof(ComplicatedPasswordHook).GetMethod("Prefix_ParseInput");
-                var manualpatch_postfix = typeof(ComplicatedPasswordHook).GetMethod("Prefix_ParseInput");
+                var prefixParseInput = typeof(ComplicatedPasswordHook).GetMethod("Prefix_ParseInput");
                 // Prefix_ParseInput is installed as a prefix; because it returns false, the game's
                 // ParseInput never runs.
-                harmony.Patch(originalParseInput, new HarmonyMethod(postfix));
+                harmony.Patch(originalParseInput, new HarmonyMethod(prefixParseInput));
             }
 
             var originalGenerateMethod = typeof(SerialGenerator).GetMethod("Generate");
             var prefix = typeof(ComplicatedPasswordHook).GetMethod("Prefix_Generate");
-            var manualpatch_prefix = typeof(ComplicatedPasswordHook).GetMethod("Prefix_Generate");
             harmony.Patch(originalGenerateMethod, new HarmonyMethod(prefix));
 
             var sendMethod = typeof(LG_ComputerTerminalManager).GetMethod("WantToSendTerminalCommand");
             var prefix2 = typeof(ComplicatedPasswordHook).GetMethod("WantToSendTerminalCommand_Prefix");
-            var manualpatch_prefix2 = typeof(ComplicatedPasswordHook).GetMethod("WantToSendTerminalCommand_Prefix");
             harmony.Patch(sendMethod, new HarmonyMethod(prefix2));
 
             var originalReceiveCommand = typeof(LG_ComputerTerminalCommandInterpreter).GetMethod("ReceiveCommand");
             var prefix3 = typeof(ComplicatedPasswordHook).GetMethod("ReceiveCommand");
-            var postfix3 = typeof(ComplicatedPasswordHook).GetMethod("ReceiveCommand");
             // The receive hook is a prefix so that param1 is rewritten by reference before the
             // interpreter acts on it.
             harmony.Patch(originalReceiveCommand, new HarmonyMethod(prefix3));
