@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace selledex.ConnectIPV6 
 {
-    [BepInPlugin("com.selledex.ConnectIPV6", "ConnectIPV6", "1.0.0")]
+    [BepInPlugin(GUID, "ConnectIPV6", "1.0.0")]
     [BepInProcess("GTFO.exe")]
     public class EntryPoint : BasePlugin
     {

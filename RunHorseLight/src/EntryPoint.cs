@@ -6,7 +6,7 @@ using SNetwork;
 
 namespace selledex.RunHorseLight;
 
-[BepInPlugin("com.selledex.RunHorseLight", "RunHorseLight", "1.0.0")]
+[BepInPlugin(GUID, "RunHorseLight", "1.0.0")]
 [BepInProcess("GTFO.exe")]
 public class EntryPoint : BasePlugin
 {

@@ -12,7 +12,7 @@ namespace selledex.ComplicatedPassword
     /// The soft dependency lets the companion plugin load first when present, so the check in Load
     /// can see it, and this plugin still loads without it.
     /// </summary>
-    [BepInPlugin("com.selledex.ComplicatedPassword", "ComplicatedPassword", "1.0.0")]
+    [BepInPlugin(GUID, "ComplicatedPassword", "1.0.0")]
     [BepInProcess("GTFO.exe")]
     [BepInDependency("com.selledex.ConnectIPV6", BepInDependency.DependencyFlags.SoftDependency)]
     public class EntryPoint : BasePlugin
