@@ -45,8 +45,8 @@ namespace selledex.AccuracyShow
 
                     // Shifts the panel down two rows when Playtime is present: with it y is -52 +
                     // -35*2 = -122, otherwise -52.
-                    int isUTILsEnabled = EntryPoint.PlaytimeInstalled ? 2 : 0;
-                    copy.transform.localPosition = new Vector3(-70, -52 + (-35 * isUTILsEnabled), 0f);
+                    int playtimeRows = EntryPoint.PlaytimeInstalled ? 2 : 0;
+                    copy.transform.localPosition = new Vector3(-70, -52 + (-35 * playtimeRows), 0f);
                     TextMesh = null;
                     foreach (Il2CppSystem.Collections.Generic.KeyValuePair<InventorySlot, PUI_InventoryItem> kvp in inv.m_inventorySlots)
                     {

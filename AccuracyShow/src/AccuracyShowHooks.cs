@@ -28,7 +28,7 @@ namespace selledex.AccuracyShow
             }
 
             // A hit counts only when the struck collider belongs to an enemy ragdoll body.
-            bool flag = gameObject?.GetComponent<EnemyRagdollBodyData>() != null;
+            bool isEnemyHit = gameObject?.GetComponent<EnemyRagdollBodyData>() != null;
           
 
             // Several BulletHit calls in one frame count as one shot until Update clears the flag.
@@ -39,7 +39,7 @@ namespace selledex.AccuracyShow
 
             accShow.IsCalcedShot = true;
 
-            if (flag)
+            if (isEnemyHit)
             {
                 // Also at most one hit per frame, so hits cannot exceed shots.
                 if (!accShow.IsCalcedHit)

@@ -39,8 +39,8 @@ namespace selledex.AccuracyShow
 
             ClassInjector.RegisterTypeInIl2Cpp<AccuracyShow>();
 
-            // Patched by hand as a postfix; the class has no Harmony attributes, so PatchAll does
-            // not pick it up.
+            // Patched by hand, in the prefix position; the class has no Harmony attributes, so
+            // PatchAll does not pick it up.
             MethodInfo method = typeof(BulletWeapon).GetMethod("BulletHit");
             MethodInfo postfix_method = typeof(AccuracyShowHooks).GetMethod("Postfix_BulletHit");
             harmony.Patch(method, new HarmonyMethod(postfix_method));
