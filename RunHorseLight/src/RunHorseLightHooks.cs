@@ -57,12 +57,12 @@ public static class RunHorseLightHooks
         // rotating there never splits a tag. Replacing brackets one-for-one keeps offsets aligned
         // with Nickname.
         _positions = new List<int>();
-        var temp = _pattern.Replace(ConfigManager.Nickname, "＜$1＞");
+        var withTagMarks = _pattern.Replace(ConfigManager.Nickname, $"{CharBegin}$1{CharEnd}");
 
         int nameCount = 0;
         bool isTag = false;
 
-        foreach (char c in temp)
+        foreach (char c in withTagMarks)
         {
             switch (c)
             {
@@ -79,9 +79,8 @@ public static class RunHorseLightHooks
             {
                 _positions.Add(nameCount);
                 var name = ConfigManager.Nickname;
-                var index = nameCount;
-                var left = name.Substring(0, index);
-                var right = name.Substring(index);
+                var left = name.Substring(0, nameCount);
+                var right = name.Substring(nameCount);
                 // Logs the rotated preview for each offset.
                 Logger.Log($"Possible Loc{nameCount}: {right}{left}");
             }
@@ -106,9 +105,9 @@ public static class RunHorseLightHooks
         int validCount = 0;
         int lastValid = 0;
         bool isTag = false;
-        var temp = _pattern.Replace(input, "＜$1＞");
+        var withTagMarks = _pattern.Replace(input, $"{CharBegin}$1{CharEnd}");
 
-        foreach (var c in temp)
+        foreach (var c in withTagMarks)
         {
             switch (c)
             {
@@ -144,7 +143,7 @@ public static class RunHorseLightHooks
 
 
     /// <summary>
-    /// Addditionally limit as  25 characters, including color tag so that it is not too long.
+    /// Additionally limits the text to 25 characters, including color tags, so that it is not too long.
     /// </summary>
     public static string FixTotalLength(string input)
     {
@@ -212,19 +211,19 @@ public static class RunHorseLightHooks
 
             prevRound = index;
 
-            string temp = ConfigManager.Nickname;
+            string nickname = ConfigManager.Nickname;
             string result = null;
            
             // If movement is enabled, rotate the text to start at the current position
             if (ConfigManager.IsMove)
             {
                 int pos = _positions[index % _positions.Count];
-                string left = temp.Substring(0, pos);
-                result = temp.Substring(pos) + left;
+                string left = nickname.Substring(0, pos);
+                result = nickname.Substring(pos) + left;
             }
             else
             {
-                result = temp;
+                result = nickname;
             }
             result = result.Replace("<#R>", RandomColor());
             result = result.Replace("<#N>", RandomColor());
