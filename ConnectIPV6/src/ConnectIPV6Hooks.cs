@@ -204,7 +204,7 @@ namespace selledex.ConnectIPV6
             // Lowercased before comparing, because parameters reach the interpreter in lower case.
             hashedPassword = hashedPassword.Substring(0, Math.Min(24, hashedPassword.Length)).ToLower();
             Logger.Log("Expected Password:" + hashedPassword);
-            if (hashedPassword.ToLower() == param1)
+            if (hashedPassword == param1)
             {
                 param1 = __instance.m_terminal.UplinkPuzzle.TerminalUplinkIP;
             }

@@ -594,7 +594,7 @@ namespace selledex.ComplicatedPassword
 
             // The comparison is case-sensitive; the sender's uppercase hex digits match because
             // they arrive lowercased.
-            if (sendHash.ToLower() == param1.Substring(1))
+            if (sendHash == param1.Substring(1))
             {
                 param1 = setPassword;
             }
